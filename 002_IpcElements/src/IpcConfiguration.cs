@@ -1,0 +1,13 @@
+using IpcElements;
+using IpcElements.Definitions;
+
+
+namespace IpcElements
+{
+  public class IpcConfiguration
+  {
+    public void Blah ()
+    {
+    }
+  }
+}
