@@ -113,7 +113,7 @@ namespace IpcElements
         }
         else
         {
-          moveName = directoryPath + @"\" + fileName + DateTime.Now.ToString(".yyyyMMdd.HH.mm.ss.fff") + fileNameExtension;
+          moveName = System.IO.Path.Combine(directoryPath, fileName) + DateTime.Now.ToString(".yyyyMMdd.HH.mm.ss.fff") + fileNameExtension;
         }
 
         //--- move the current log to the archived name

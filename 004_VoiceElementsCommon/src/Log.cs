@@ -39,7 +39,7 @@ namespace VoiceElements.Common
       {
          // If we have a logpath, put the logfile into this location!
          if (LogPath != null && Path.GetDirectoryName(logname) == String.Empty)
-            logname = Path.GetFullPath(LogPath + "\\" + logname);
+            logname = Path.GetFullPath(Path.Combine(LogPath, logname));
 
          m_LogName = logname;
 
@@ -100,7 +100,7 @@ namespace VoiceElements.Common
                if (dir == null || dir == String.Empty)
                   newname = name + DateTime.Now.ToString(".yyyyMMdd.HH.mm.ss.fff") + ext;
                else
-                  newname = dir + "\\" + name + DateTime.Now.ToString(".yyyyMMdd.HH.mm.ss.fff") + ext;
+                  newname = Path.Combine(dir, name) + DateTime.Now.ToString(".yyyyMMdd.HH.mm.ss.fff") + ext;
 
                // If a file with the same timestamped name already exists, it is deleted. If that
                // delete fails, the rename is skipped and logging goes on in the current file.
