@@ -14,7 +14,7 @@ namespace IpcElements
 	/// MessageReceiver
 	/// </summary>
 	internal class MessageReceiver
-		: IServerServiceEntry
+		: Logable, IServerServiceEntry
 	{
 		// MessageQueue is shared amongst all MessageReceiver instances.
 		private static Queue<MessageContainer> MessageQueue = new Queue<MessageContainer>();

@@ -6,7 +6,6 @@ using System.Runtime.Remoting;
 using Belikov.GenuineChannels;
 using Belikov.GenuineChannels.DirectExchange;
 using Belikov.GenuineChannels.TransportContext;
-using Belikov.GenuineChannels.DirectExchange.Authentication;
 namespace IpcElements
 {
 	public class Session: Logable
@@ -218,7 +217,7 @@ namespace IpcElements
 
 			lock (_Sessions)
 			{
-				_Sessions.Remove(m_Connection.ConnectionGuid);
+				_Sessions.Remove(m_IsServerSide ? m_RemoteConnectionGuid : m_Connection.ConnectionGuid);
 			}
 
 			if (m_AsyncCommandProcessor != null)
@@ -425,6 +424,37 @@ namespace IpcElements
 			}
 		}
 		#endregion
+
+		#region PingCheck
+		/// <summary>
+		/// Guards PingCheck, the check running on this session, if any.
+		/// </summary>
+		public object PingCheckSyncVar = new object();
+		public PingCheck PingCheck = null;
+		private bool m_PingFailure = false;
+
+		/// <summary>
+		/// True when the last PingCheck failed.
+		/// </summary>
+		public bool PingFailure
+		{
+			get
+			{
+				return m_PingFailure;
+			}
+		}
+
+		internal void SetPingFailure ()
+		{
+			m_PingFailure = true;
+		}
+
+		internal void ResetPingFailure ()
+		{
+			m_PingFailure = false;
+		}
+		#endregion
+
 		public MOkReply Ping ()
 		{
 			MOkReply reply = (MOkReply)SendMessageInternal (new MPing());
