@@ -35,7 +35,7 @@ namespace VeSamplerVb
             m_ChannelResource = channelResource;
             m_VoiceResource = channelResource.VoiceResource;
             m_VoiceResource.Codec = (Codec)42;
-            m_VoiceResource.VapFile = @"..\..\english.vap";
+            m_VoiceResource.VapFile = "../../english.vap";
 
             // Subscribed in the constructor so a hang-up at any point in RunScript releases the
             // wait.
@@ -57,7 +57,7 @@ namespace VeSamplerVb
                 Log.Write("Playing 'NumberToCall.wav'");
                 m_VoiceResource.TerminationDigits = "ANY";
                 m_VoiceResource.ClearDigitBuffer = true;
-                m_VoiceResource.Play(@"..\..\NumberToCall.wav");
+                m_VoiceResource.Play("../../NumberToCall.wav");
 
                 Log.Write("Getting Digits...");
                 // Digits pressed during the prompt above are kept and count toward the 15 allowed
@@ -73,14 +73,14 @@ namespace VeSamplerVb
                 Log.Write("Playing 'YouHaveEntered.wav'");
                 m_VoiceResource.ClearDigitBuffer = true;
                 m_VoiceResource.TerminationDigits = "";
-                m_VoiceResource.Play(@"..\..\YouHaveEntered.wav");
+                m_VoiceResource.Play("../../YouHaveEntered.wav");
 
                 Log.Write("PlayNumber: " + m_VoiceResource.DigitBuffer);
                 m_VoiceResource.PlayNumber(m_VoiceResource.DigitBuffer);
 
                 m_VoiceResource.Codec = (Codec)42;
                 Log.Write("Playing 'Dialing.wav'");
-                m_VoiceResource.Play(@"..\..\Dialing.wav");
+                m_VoiceResource.Play("../../Dialing.wav");
 
                 // Taken outside the inner try, so if GetChannel throws, the inner finally never
                 // touches a null outbound channel.

@@ -12,15 +12,15 @@ namespace VeSamplerVb {
             // This call is required by the Windows Form Designer.
             this.InitializeComponent();
             // Add any initialization after the InitializeComponent() call
-            if (File.Exists(@"..\..\CallingCard.rtf")) {
-                this.richTextBox1.LoadFile(@"..\..\CallingCard.rtf");
+            if (File.Exists("../../CallingCard.rtf")) {
+                this.richTextBox1.LoadFile("../../CallingCard.rtf");
             }
             else {
                 this.richTextBox1.Text = "Can't locate the file \"CallingCard.rtf\"";
             }
-            if (File.Exists(@"..\..\CallingCard.vb")) {
+            if (File.Exists("../../CallingCard.vb")) {
                 // The whole source file is read into the read-only code box.
-                StreamReader sr = new StreamReader(@"..\..\CallingCard.vb");
+                StreamReader sr = new StreamReader("../../CallingCard.vb");
                 this.txtCode.Text = sr.ReadToEnd();
                 sr.Close();
             }

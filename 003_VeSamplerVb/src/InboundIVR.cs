@@ -22,7 +22,7 @@ namespace VeSamplerVb
             m_ChannelResource = channelResource;
             m_VoiceResource = channelResource.VoiceResource;
             m_VoiceResource.Codec = (Codec)64;
-            m_VoiceResource.VapFile = @"..\..\english.vap";
+            m_VoiceResource.VapFile = "../../english.vap";
 
             m_ChannelResource.Disconnected += new VoiceElements.Client.Disconnected(m_ChannelResource_Disconnected);        
         }
@@ -45,7 +45,7 @@ namespace VeSamplerVb
                 Log.Write("Playing 'PleaseEnter.wav'");
                 m_VoiceResource.TerminationDigits = "ANY";
                 m_VoiceResource.ClearDigitBuffer = true;
-                m_VoiceResource.Play(@"..\..\PleaseEnter.wav");
+                m_VoiceResource.Play("../../PleaseEnter.wav");
 
                 Log.Write("Getting Digits...");
                 // Digits pressed during the prompt above are kept and count toward the 10 allowed
@@ -59,26 +59,26 @@ namespace VeSamplerVb
                 Log.Write("Playing 'YouHaveEntered.wav'");
                 m_VoiceResource.ClearDigitBuffer = true;
                 m_VoiceResource.TerminationDigits = "";
-                m_VoiceResource.Play(@"..\..\YouHaveEntered.wav");
+                m_VoiceResource.Play("../../YouHaveEntered.wav");
 
                 Log.Write("PlayNumber: " + m_VoiceResource.DigitBuffer);
                 m_VoiceResource.PlayNumber(m_VoiceResource.DigitBuffer);
 
                 Log.Write("Playing 'PleaseRecord.wav'");
-                m_VoiceResource.Play(@"..\..\PleaseRecord.wav");
+                m_VoiceResource.Play("../../PleaseRecord.wav");
 
                 Log.Write("Recording '" + m_VoiceResource.DeviceName + ".Recording.wav'");
                 // Any key press ends the recording.
                 m_VoiceResource.TerminationDigits = "ANY";
                 // The file is named after the device, so calls on different devices write to
                 // different files.
-                m_VoiceResource.Record(@"..\..\" + m_VoiceResource.DeviceName + ".Recording.wav");
+                m_VoiceResource.Record("../../" + m_VoiceResource.DeviceName + ".Recording.wav");
                 
                 Log.Write("Playing '" + m_VoiceResource.DeviceName + ".Recording.wav'");
-                m_VoiceResource.Play(@"..\..\" + m_VoiceResource.DeviceName + ".Recording.wav");
+                m_VoiceResource.Play("../../" + m_VoiceResource.DeviceName + ".Recording.wav");
 
                 Log.Write("Playing 'Goodbye.wav'");
-                m_VoiceResource.Play(@"..\..\Goodbye.wav");
+                m_VoiceResource.Play("../../Goodbye.wav");
             }
             catch (VoiceElements.Common.ElementsException ex)
             {

@@ -30,17 +30,17 @@ namespace VeSamplerVb
                 __ENCList.Add(new WeakReference(this));
             }
             this.InitializeComponent();
-            if (File.Exists("..\\..\\InboundIVR.rtf"))
+            if (File.Exists("../../InboundIVR.rtf"))
             {
-                this.richTextBox1.LoadFile("..\\..\\InboundIVR.rtf");
+                this.richTextBox1.LoadFile("../../InboundIVR.rtf");
             }
             else
             {
                 this.richTextBox1.Text = "Can't locate the file \"InboundIVR.rtf\"";
             }
-            if (File.Exists("..\\..\\InboundIVR.vb"))
+            if (File.Exists("../../InboundIVR.vb"))
             {
-                StreamReader reader = new StreamReader("..\\..\\InboundIVR.vb");
+                StreamReader reader = new StreamReader("../../InboundIVR.vb");
                 this.txtCode.Text = reader.ReadToEnd();
                 reader.Close();
             }

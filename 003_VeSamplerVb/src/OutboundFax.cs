@@ -25,7 +25,7 @@ namespace VeSamplerVb
             this.m_VoiceResource = this.m_ChannelResource.VoiceResource;
             this.m_VoiceResource.Codec = Codec.MuLaw;
             // This path, like the fax image path, is relative to the working directory.
-            this.m_VoiceResource.VapFile = "..\\..\\english.vap";
+            this.m_VoiceResource.VapFile = "../../english.vap";
             this.m_ChannelResource.Disconnected += new Disconnected(this.m_ChannelResource_Disconnected);
         }
 
@@ -98,7 +98,7 @@ namespace VeSamplerVb
                             this.m_ChannelResource.FaxResource.FaxStatus += new FaxStatus(this.fr_FaxStatus);
                             faxResource.EnableFaxStatusEvents = true;
                             Log.Write("Sending Fax.", new object[0]);
-                            faxResource.Send("..\\..\\Sample Test Fax.tif");
+                            faxResource.Send("../../Sample Test Fax.tif");
                             Log.WriteWithId(this.m_ChannelResource.DeviceName, "CalledSubscriberId Is: {0}", new object[] { this.m_ChannelResource.FaxResource.CalledSubscriberId });
                             Log.WriteWithId(this.m_ChannelResource.DeviceName, "TransmittingSubscriberId Is: {0}", new object[] { this.m_ChannelResource.FaxResource.TransmittingSubscriberId });
                             Log.WriteWithId(this.m_ChannelResource.DeviceName, "PageCount Is: {0}", new object[] { this.m_ChannelResource.FaxResource.PageCount });

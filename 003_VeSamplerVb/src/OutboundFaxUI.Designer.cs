@@ -64,9 +64,9 @@ namespace VeSamplerVb
                 __ENCList.Add(new WeakReference(this));
             }
             this.InitializeComponent();
-            if (File.Exists("..\\..\\OutboundFax.rtf"))
+            if (File.Exists("../../OutboundFax.rtf"))
             {
-                this.richTextBox1.LoadFile("..\\..\\OutboundFax.rtf");
+                this.richTextBox1.LoadFile("../../OutboundFax.rtf");
             }
             else
             {
@@ -82,9 +82,9 @@ namespace VeSamplerVb
             {
                 this.txtPhone.Text = LastPhoneNumber;
             }
-            if (File.Exists("..\\..\\OutboundFax.vb"))
+            if (File.Exists("../../OutboundFax.vb"))
             {
-                StreamReader reader = new StreamReader("..\\..\\OutboundFax.vb");
+                StreamReader reader = new StreamReader("../../OutboundFax.vb");
                 this.txtCode.Text = reader.ReadToEnd();
                 reader.Close();
             }

@@ -21,8 +21,8 @@ namespace VeSamplerVb
 		public static string PhoneNumber1 = "";
 		public static string PhoneNumber2 = "";
 		public static string PhoneNumber3 = "";
-		public static string LiveAnswerMessage = "..\\..\\Live.Wav";
-		public static string MachineAnswerMessage = "..\\..\\Machine.Wav";
+		public static string LiveAnswerMessage = "../../Live.Wav";
+		public static string MachineAnswerMessage = "../../Machine.Wav";
 		public static bool ControlLocked = false;
 		/// <summary>
 		/// Counts call jobs started and not yet signalled as finished; the panel stays disabled
@@ -77,16 +77,16 @@ namespace VeSamplerVb
 				__ENCList.Add(new WeakReference(this));
 			}
 			InitializeComponent();
-			if (File.Exists("..\\..\\OutboundIVR.rtf"))
-				this.richTextBox1.LoadFile("..\\..\\OutboundIVR.rtf");
+			if (File.Exists("../../OutboundIVR.rtf"))
+				this.richTextBox1.LoadFile("../../OutboundIVR.rtf");
 			else
 			{
 				this.richTextBox1.Text = "Can't locate the file \"OutboundIVR.rtf\"";
 			}
 
-			if (File.Exists("..\\..\\OutboundIVR.vb"))
+			if (File.Exists("../../OutboundIVR.vb"))
 			{
-				var reader = new StreamReader("..\\..\\OutboundIVR.vb");
+				var reader = new StreamReader("../../OutboundIVR.vb");
 				this.txtCode.Text = reader.ReadToEnd();
 				reader.Close();
 			}
