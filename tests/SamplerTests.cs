@@ -9,28 +9,11 @@ namespace Tests
 {
     public class SamplerTests
     {
-        static Sampler Open()
-        {
-            Sampler sampler = new Sampler();
-            sampler.Show();
-            Application.DoEvents();
-            return sampler;
-        }
-
-        static void LogIn(Sampler sampler, string user = "tester")
-        {
-            Ui.Find<TextBox>(sampler, "txtServer").Text = "localhost";
-            Ui.Find<TextBox>(sampler, "txtUserName").Text = user;
-            Ui.Find<TextBox>(sampler, "txtPassword").Text = "secret";
-            Ui.Find<Button>(sampler, "butLogIn").PerformClick();
-        }
-
         [Fact]
         public void TheWindowOpensWithTheFourSamplesAndTheLogBox()
         {
-            Ui.Run(() =>
+            Ui.Run(sampler =>
             {
-                Sampler sampler = Open();
                 TabControl tabs = Ui.Find<TabControl>(sampler, "tabSamples");
                 Assert.Equal(new[] { "Inbound IVR", "Calling Card", "Outbound IVR", "Outbound Fax" },
                     new[] { tabs.TabPages[0].Text, tabs.TabPages[1].Text, tabs.TabPages[2].Text, tabs.TabPages[3].Text });
@@ -43,22 +26,20 @@ namespace Tests
                 Assert.True(log.ReadOnly);
                 Sampler.Log.Write("A line for the log box");
                 Ui.WaitFor(() => log.Text.Contains("A line for the log box"), 10, "the log box");
-                sampler.Close();
             });
         }
 
         [Fact]
         public void LogInIsKeptLogOutDisposesAndAnEmptyUserNameIsRefused()
         {
-            Ui.Run(() =>
+            Ui.Run(sampler =>
             {
                 Ui.Lines();
                 VeSamplerVb.My.MySettings settings = VeSamplerVb.My.MySettings.Default;
                 string[] before = { settings.HostServer, settings.HostUserName, settings.HostPassword };
-                Sampler sampler = Open();
                 Button button = Ui.Find<Button>(sampler, "butLogIn");
 
-                LogIn(sampler, "kept-user");
+                Ui.LogIn(sampler, "kept-user");
                 Assert.NotNull(Sampler.TelephonyServer);
                 Assert.Equal("Log Out", button.Text);
                 Assert.Equal("kept-user", new VeSamplerVb.My.MySettings().HostUserName);
@@ -70,11 +51,10 @@ namespace Tests
                 List<string> shown = new List<string>();
                 using (Ui.CloseMessageBoxes(shown))
                 {
-                    LogIn(sampler, "");
+                    Ui.LogIn(sampler, "");
                 }
                 Assert.Null(Sampler.TelephonyServer);
                 Assert.Contains(shown, s => s != null && s.Contains("a user name and a password are required"));
-                sampler.Close();
 
                 settings.HostServer = before[0];
                 settings.HostUserName = before[1];
@@ -86,12 +66,11 @@ namespace Tests
         [Fact]
         public void InboundIvrAnswersCollectsReadsBackRecordsAndSaysGoodbye()
         {
-            Ui.Run(() =>
+            Ui.Run(sampler =>
             {
                 Ui.Lines("ring human 1234#");
                 int mark = Ui.Mark();
-                Sampler sampler = Open();
-                LogIn(sampler);
+                Ui.LogIn(sampler);
                 Ui.WaitForLog(mark, "Playing 'Goodbye.wav'");
                 string log = Ui.Since(mark);
                 Assert.Contains("Digits Returned: 1234", log);
@@ -101,59 +80,51 @@ namespace Tests
                 Assert.True(File.Exists(Path.Combine("../..", recording)));
                 Assert.True(log.IndexOf("Playing '" + recording) > log.IndexOf("Recording '" + recording));
                 Assert.DoesNotContain("Exception", log);
-                sampler.Close();
             });
         }
 
         [Fact]
         public void ACallerWhoHangsUpHalfwayEndsInCallerHungup()
         {
-            Ui.Run(() =>
+            Ui.Run(sampler =>
             {
                 Ui.Lines("ring human 1234# 2");
                 int mark = Ui.Mark();
-                Sampler sampler = Open();
-                LogIn(sampler);
+                Ui.LogIn(sampler);
                 Ui.WaitForLog(mark, "The Caller Hungup!");
                 string log = Ui.Since(mark);
                 Assert.Contains("Disconnected Event Received", log);
                 Assert.DoesNotContain("Playing 'Goodbye.wav'", log);
-                sampler.Close();
             });
         }
 
         [Fact]
         public void CallingCardDialsTheKeyedNumberAndJoinsTheCallsUntilAHangUp()
         {
-            Ui.Run(() =>
+            Ui.Run(sampler =>
             {
                 Ui.Lines("ring human 1001#", "1001 human - 2");
                 int mark = Ui.Mark();
-                Sampler sampler = Open();
-                TabControl tabs = Ui.Find<TabControl>(sampler, "tabSamples");
-                tabs.SelectedIndex = 1;
-                LogIn(sampler);
+                Ui.ShowTab(sampler, 1);
+                Ui.LogIn(sampler);
                 Ui.WaitForLog(mark, "The dial result for 1001 was: HumanDetected");
                 DateTime joined = DateTime.Now;
                 Ui.WaitForLog(mark, "Disconnected Event Received");
                 Assert.True(DateTime.Now - joined > TimeSpan.FromSeconds(1));
                 Assert.Contains("Dialing 1001", Ui.Since(mark));
-                sampler.Close();
             });
         }
 
         [Fact]
         public void CallingCardEndsABusyCallWithItsResult()
         {
-            Ui.Run(() =>
+            Ui.Run(sampler =>
             {
                 Ui.Lines("ring human 1003#", "1003 busy");
                 int mark = Ui.Mark();
-                Sampler sampler = Open();
-                Ui.Find<TabControl>(sampler, "tabSamples").SelectedIndex = 1;
-                LogIn(sampler);
+                Ui.ShowTab(sampler, 1);
+                Ui.LogIn(sampler);
                 Ui.WaitForLog(mark, "The dial result for 1003 was: Busy");
-                sampler.Close();
             });
         }
     
@@ -165,7 +136,7 @@ namespace Tests
         [InlineData("noanswer", false)]
         public void CallingCardKeepsTheCallOpenOnlyForAnsweredResults(string answer, bool keptOpen)
         {
-            Ui.Run(() =>
+            Ui.Run(sampler =>
             {
                 Ui.Lines("ring human 2001#", "2001 " + answer + " - 1");
                 VoiceElements.Client.TelephonyServer server = new VoiceElements.Client.TelephonyServer("localhost", "tester", "secret");

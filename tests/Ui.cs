@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using VeSamplerVb;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -18,26 +20,83 @@ namespace Tests
     {
         public static readonly string SamplerFolder = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../003_VeSamplerVb/bin/Debug"));
         static readonly List<string> Logged = new List<string>();
-        static bool s_Subscribed;
+        static readonly BlockingCollection<Job> Jobs = new BlockingCollection<Job>();
 
-        public static void Run(Action body)
+        class Job
         {
-            Environment.CurrentDirectory = SamplerFolder;
-            if (!s_Subscribed)
-            {
-                s_Subscribed = true;
-                VeSamplerVb.Sampler.Log.MessageLogged += m => { lock (Logged) Logged.Add(m); };
-            }
-            Exception failure = null;
-            Thread thread = new Thread(() =>
-            {
-                try { body(); }
-                catch (Exception e) { failure = e; }
-            });
+            public Action<Sampler> Body;
+            public Exception Failure;
+            public readonly ManualResetEvent Done = new ManualResetEvent(false);
+        }
+
+        static Ui()
+        {
+            Thread thread = new Thread(Loop);
+            thread.IsBackground = true;
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
-            thread.Join();
-            if (failure != null) throw new Exception(failure.Message, failure);
+        }
+
+        /// <summary>
+        /// One thread holds the program's one window, as the program does, and runs each test's body.
+        /// </summary>
+        static void Loop()
+        {
+            Environment.CurrentDirectory = SamplerFolder;
+            Sampler.Log.MessageLogged += m => { lock (Logged) Logged.Add(m); };
+            Sampler window = new Sampler();
+            window.Show();
+            Application.DoEvents();
+            while (true)
+            {
+                Job job;
+                while (!Jobs.TryTake(out job))
+                {
+                    Application.DoEvents();
+                    Thread.Sleep(20);
+                }
+                try
+                {
+                    job.Body(window);
+                }
+                catch (Exception e)
+                {
+                    job.Failure = e;
+                }
+                finally
+                {
+                    // Each test starts logged out, on the first tab.
+                    if (Sampler.TelephonyServer != null) Find<Button>(window, "butLogIn").PerformClick();
+                    Find<TabControl>(window, "tabSamples").SelectedIndex = 0;
+                    job.Done.Set();
+                }
+            }
+        }
+
+        public static void Run(Action<Sampler> body)
+        {
+            Job job = new Job();
+            job.Body = body;
+            Jobs.Add(job);
+            job.Done.WaitOne();
+            if (job.Failure != null) throw new Exception(job.Failure.Message, job.Failure);
+        }
+
+        /// <summary>
+        /// Shows the tab (a panel's buttons click only while it shows).
+        /// </summary>
+        public static void ShowTab(Sampler window, int tab)
+        {
+            Find<TabControl>(window, "tabSamples").SelectedIndex = tab;
+            Application.DoEvents();
+        }
+
+        public static void LogIn(Sampler window, string user = "tester")
+        {
+            Find<TextBox>(window, "txtServer").Text = "localhost";
+            Find<TextBox>(window, "txtUserName").Text = user;
+            Find<TextBox>(window, "txtPassword").Text = "secret";
+            Find<Button>(window, "butLogIn").PerformClick();
         }
 
         public static T Find<T>(Control root, string name) where T : Control
