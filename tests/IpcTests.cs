@@ -175,7 +175,7 @@ namespace Tests
             {
                 Connection connection = new Connection(server.Url, "IpcExample");
                 Session session = connection.Session;
-                Process.Start("kill", "-STOP " + server.Process.Id).WaitForExit();
+                Process.Start("sh", "-c \"kill -STOP " + server.Process.Id + "\"").WaitForExit();
 
                 Exception caught = null;
                 Thread sender = new Thread(() =>

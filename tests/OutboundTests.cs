@@ -143,34 +143,23 @@ namespace Tests
                 Assert.False(File.Exists(file));
 
                 LogIn(sampler, 2);
-                using (Ui.OnModal(dialog =>
-                {
-                    Ui.Find<TextBox>(dialog, "txtFilename").Text = file;
-                    Ui.Find<TextBox>(dialog, "txtPhone").Text = "15551230001";
-                    Ui.Find<Button>(dialog, "butRecord").PerformClick();
-                    Ui.Find<Button>(dialog, "butOK").PerformClick();
-                }))
-                {
-                    Ui.Find<Button>(panel, "butLiveAnswerRecord").PerformClick();
-                }
-                Assert.Equal(file, live.Text);
-                Assert.True(new FileInfo(file).Length > 44);
-                File.Delete(file);
-
                 TextBox machine = Ui.Find<TextBox>(panel, "txtAnsweringMachine");
-                using (Ui.OnModal(dialog =>
+                foreach (string[] step in new[] { new[] { "butLiveAnswerRecord", "15551230001" }, new[] { "butAnsweringMachineRecord", "15551230002" } })
                 {
-                    Ui.Find<TextBox>(dialog, "txtFilename").Text = file;
-                    Ui.Find<TextBox>(dialog, "txtPhone").Text = "15551230002";
-                    Ui.Find<Button>(dialog, "butRecord").PerformClick();
-                    Ui.Find<Button>(dialog, "butOK").PerformClick();
-                }))
-                {
-                    Ui.Find<Button>(panel, "butAnsweringMachineRecord").PerformClick();
+                    using (Ui.OnModal(dialog =>
+                    {
+                        Ui.Find<TextBox>(dialog, "txtFilename").Text = file;
+                        Ui.Find<TextBox>(dialog, "txtPhone").Text = step[1];
+                        Ui.Find<Button>(dialog, "butRecord").PerformClick();
+                        Ui.Find<Button>(dialog, "butOK").PerformClick();
+                    }))
+                    {
+                        Ui.Find<Button>(panel, step[0]).PerformClick();
+                    }
+                    Assert.Equal(file, step[0] == "butLiveAnswerRecord" ? live.Text : machine.Text);
+                    Assert.True(new FileInfo(file).Length > 44);
+                    File.Delete(file);
                 }
-                Assert.Equal(file, machine.Text);
-                Assert.True(File.Exists(file));
-                File.Delete(file);
 
                 string picked = Path.GetFullPath("../../Goodbye.wav");
                 using (Ui.OnModal(dialog =>

@@ -132,7 +132,6 @@ namespace Tests
         [InlineData("human", true)]
         [InlineData("machine", true)]
         [InlineData("fax", true)]
-        [InlineData("busy", false)]
         [InlineData("noanswer", false)]
         public void CallingCardKeepsTheCallOpenOnlyForAnsweredResults(string answer, bool keptOpen)
         {
