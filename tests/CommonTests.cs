@@ -51,6 +51,29 @@ namespace Tests
         }
 
         [Fact]
+        public void LogWarnsOfAnUnknownDecorationAndPutsABareNameInLogPath()
+        {
+            string file = Path.Combine(NewFolder(), "dec.log");
+            Log log = new Log(file);
+            log.Write("[TECH, OPS]known tags");
+            log.Write("[PAGER]unknown tag");
+            log.CloseLog();
+
+            string text = File.ReadAllText(file);
+            Assert.Contains("[TECH, OPS]known tags", text);
+
+            // A bare name goes into LogPath when that is set.
+            string folder = NewFolder();
+            Log.LogPath = folder;
+            try { new Log("bare.log").CloseLog(); }
+            finally { Log.LogPath = null; }
+            Assert.True(File.Exists(Path.Combine(folder, "bare.log")));
+            Assert.Contains("[PAGER]unknown tag", text);
+            Assert.Equal(1, text.Split(new[] { "Unknown Decoration!" }, StringSplitOptions.None).Length - 1);
+            Assert.Contains("Original Message: [PAGER]unknown tag", text);
+        }
+
+        [Fact]
         public void LogCyclesPastTheSizeAndKeepsTheHistoryCount()
         {
             // The defaults: LoggingFileSizeMB 10, LoggingFileHistoryCount 5 (four archives stay).
