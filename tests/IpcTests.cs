@@ -79,6 +79,14 @@ namespace Tests
                 WaitFor("listening on");
             }
 
+            public Connection Connect()
+            {
+                IpcElements.Definitions.IpcClient client = new IpcElements.Definitions.IpcClient();
+                client.ServiceUrl = Url;
+                client.ServerServiceName = "IpcExample";
+                return new Connection(client);
+            }
+
             public string WaitFor(string start)
             {
                 for (int i = 0; i < 300; i++)
@@ -105,7 +113,7 @@ namespace Tests
         {
             using (Server server = new Server())
             {
-                Connection connection = new Connection(server.Url, "IpcExample");
+                Connection connection = server.Connect();
                 Assert.NotNull(connection.Session);
                 Assert.StartsWith("session ", server.WaitFor("session "));
                 connection.Dispose();
@@ -117,7 +125,7 @@ namespace Tests
         {
             using (Server server = new Server())
             {
-                Connection connection = new Connection(server.Url, "IpcExample");
+                Connection connection = server.Connect();
                 Assert.Equal("echo: first", Text(connection.Session.SendMessage(Raw("first"))));
                 Assert.Equal("echo: second", Text(connection.Session.SendMessage(Raw("second"))));
                 server.WaitFor("server got: second");
@@ -133,7 +141,7 @@ namespace Tests
         {
             using (Server server = new Server())
             {
-                Connection connection = new Connection(server.Url, "IpcExample");
+                Connection connection = server.Connect();
                 Session session = connection.Session;
                 Assert.IsType<MOkReply>(session.Ping());
 
@@ -153,7 +161,7 @@ namespace Tests
         public void WhenThePeerGoesAwayTheSendFailsAndDisconnectedIsRaised()
         {
             Server server = new Server();
-            Connection connection = new Connection(server.Url, "IpcExample");
+            Connection connection = server.Connect();
             Session session = connection.Session;
             Session disconnected = null;
             connection.Disconnected += s => disconnected = s;
@@ -173,7 +181,7 @@ namespace Tests
         {
             using (Server server = new Server())
             {
-                Connection connection = new Connection(server.Url, "IpcExample");
+                Connection connection = server.Connect();
                 Session session = connection.Session;
                 Process.Start("sh", "-c \"kill -STOP " + server.Process.Id + "\"").WaitForExit();
 

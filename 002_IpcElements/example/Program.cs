@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using System.Threading;
 using IpcElements;
+using IpcElements.Definitions;
 
 namespace IpcExample
 {
@@ -97,7 +98,10 @@ namespace IpcExample
     static void RunClient (string url)
     {
       MessageDispatch.AssignDelegate(false, typeof(MRaw), ClientHandler);
-      Connection connection = new Connection(url, "IpcExample");
+      IpcClient ipcClient = new IpcClient();
+      ipcClient.ServiceUrl = url;
+      ipcClient.ServerServiceName = "IpcExample";
+      Connection connection = new Connection(ipcClient);
       Session session = connection.Session;
       Console.WriteLine("reply: " + Text(session.SendMessage(Raw("hello"))));
       Console.WriteLine("reply: " + Text(session.SendMessage(Raw("again"))));

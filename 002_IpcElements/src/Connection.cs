@@ -10,8 +10,9 @@ namespace IpcElements
 
 
   /// <summary>
-  /// The client side of a connection: connects to a server's URL and service name, receives under
-  /// its ConnectionGuid, and holds the one Session to that server.
+  /// The client side of a connection: connects to the server URL and service name that its
+  /// IpcClient definition names, receives under its ConnectionGuid, and holds the one Session to
+  /// that server.
   /// </summary>
   public class Connection : Logable
   {
@@ -33,24 +34,19 @@ namespace IpcElements
     }
 
     public Connection (IpcClient ipcClient)
-      : this(ipcClient.ServiceUrl, ipcClient.ServerServiceName)
-    {
-    }
-
-    public Connection (string serverUrl, string serverServiceName)
     {
       RegisterDispatch(false);
       m_MessageReceiver = new MessageReceiver(this);
       m_TransportContext.DirectExchangeManager.RegisterServerService(ConnectionGuid.ToString(), m_MessageReceiver);
 
-      HostInformation server = m_TransportContext.KnownHosts(serverUrl);
-      m_Session = new Session(server, serverServiceName, this);
+      HostInformation server = m_TransportContext.KnownHosts(ipcClient.ServiceUrl);
+      m_Session = new Session(server, ipcClient.ServerServiceName, this);
 
       MConnectInvoke connect = new MConnectInvoke();
       connect.ProcessId = Process.GetCurrentProcess().Id;
       connect.ClientVersion = typeof(Connection).Assembly.GetName().Version;
       m_Session.SendMessageInternal(connect);
-      Log.Write("Connection::Connection() - Connected to {0} {1} as {2}", serverUrl, serverServiceName, ConnectionGuid);
+      Log.Write("Connection::Connection() - Connected to {0} {1} as {2}", ipcClient.ServiceUrl, ipcClient.ServerServiceName, ConnectionGuid);
     }
 
     internal void InvokeDisconnectedEvent (Session session)
@@ -127,11 +123,6 @@ namespace IpcElements
         IpcServerEx.IpcServers[ipcServer.ServiceName] = ipcServer;
       }
       Log.Write("ServerConnection::ServerConnection() - Listening on {0} as {1}", ipcServer.ServiceUrl, ipcServer.ServiceName);
-    }
-
-    public ServerConnection (IpcServer ipcServer)
-      : this(new IpcServerEx(ipcServer.ServiceName, ipcServer.ServiceUrl))
-    {
     }
 
     private static Message OnConnectInvoke (Message message)

@@ -33,8 +33,6 @@ namespace Belikov.GenuineChannels
         public ITransportContext ITransportContext { get { return m_TransportContext; } }
 
         public string Url { get { return m_Url; } }
-
-        public override string ToString() { return m_Url; }
     }
 
     /// <summary>
@@ -292,16 +290,11 @@ namespace Belikov.GenuineChannels.DirectExchange
         /// <summary>
         /// How long SendSync waits for the reply.
         /// </summary>
-        public int InvocationTimeoutMs = 120000;
+        private const int InvocationTimeoutMs = 120000;
 
         public void RegisterServerService(string serviceName, IServerServiceEntry entry)
         {
             lock (m_Services) m_Services[serviceName] = entry;
-        }
-
-        public void UnregisterServerService(string serviceName)
-        {
-            lock (m_Services) m_Services.Remove(serviceName);
         }
 
         public Stream SendSync(HostInformation destination, string serviceName, Stream content)

@@ -344,7 +344,7 @@ namespace VoiceElements.Client
         /// <summary>
         /// The longest a Record runs without a termination key or a hang-up.
         /// </summary>
-        public static int RecordSeconds = 3;
+        private const int RecordSeconds = 3;
 
         private readonly ChannelResource m_Channel;
         private readonly string m_DeviceName;
