@@ -169,6 +169,9 @@ namespace Tests
 
             server.Dispose();
             Exception gone = Assert.ThrowsAny<Exception>(() => session.SendMessage(Raw("anyone?")));
+            // When another message's send failed first, its thread raises Disconnected just after
+            // the session is marked terminated.
+            for (int i = 0; i < 100 && disconnected == null; i++) Thread.Sleep(50);
             Assert.True(disconnected != null, gone.ToString());
             Assert.Same(session, disconnected);
             Assert.True(session.SessionTerminated);
