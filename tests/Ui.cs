@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -152,7 +153,7 @@ namespace Tests
             timer.Interval = 100;
             timer.Tick += delegate
             {
-                foreach (Form form in new List<Form>(OpenForms()))
+                foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
                 {
                     if (form.Modal && form.Visible && form.Tag == null)
                     {
@@ -163,11 +164,6 @@ namespace Tests
             };
             timer.Start();
             return timer;
-        }
-
-        static IEnumerable<Form> OpenForms()
-        {
-            foreach (Form form in Application.OpenForms) yield return form;
         }
 
         /// <summary>

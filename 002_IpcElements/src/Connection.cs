@@ -24,7 +24,6 @@ namespace IpcElements
     public event SessionEvent Disconnected;
 
     protected TcpTransportContext m_TransportContext = new TcpTransportContext();
-    internal MessageReceiver m_MessageReceiver = null;
     private Session m_Session = null;
 
     public Session Session { get { return m_Session; } }
@@ -36,8 +35,7 @@ namespace IpcElements
     public Connection (IpcClient ipcClient)
     {
       RegisterDispatch(false);
-      m_MessageReceiver = new MessageReceiver(this);
-      m_TransportContext.DirectExchangeManager.RegisterServerService(ConnectionGuid.ToString(), m_MessageReceiver);
+      m_TransportContext.DirectExchangeManager.RegisterServerService(ConnectionGuid.ToString(), new MessageReceiver(this));
 
       HostInformation server = m_TransportContext.KnownHosts(ipcClient.ServiceUrl);
       m_Session = new Session(server, ipcClient.ServerServiceName, this);
@@ -55,7 +53,7 @@ namespace IpcElements
       if (disconnected != null) disconnected(session);
     }
 
-    public virtual void Dispose ()
+    public void Dispose ()
     {
       if (m_Session != null) m_Session.Dispose();
       m_TransportContext.Dispose();
@@ -103,8 +101,6 @@ namespace IpcElements
   /// </summary>
   public class ServerConnection : Connection
   {
-    private IpcServerEx m_IpcServer;
-
     /// <summary>
     /// Raised with each new client's Session.
     /// </summary>
@@ -112,16 +108,10 @@ namespace IpcElements
 
     public ServerConnection (IpcServerEx ipcServer)
     {
-      m_IpcServer = ipcServer;
       RegisterDispatch(true);
       MessageDispatch.AssignDelegate(true, typeof(MConnectInvoke), OnConnectInvoke);
-      m_MessageReceiver = new MessageReceiver(this);
-      m_TransportContext.DirectExchangeManager.RegisterServerService(ipcServer.ServiceName, m_MessageReceiver);
+      m_TransportContext.DirectExchangeManager.RegisterServerService(ipcServer.ServiceName, new MessageReceiver(this));
       m_TransportContext.StartListening(ipcServer.ServiceUrl);
-      lock (IpcServerEx.IpcServers)
-      {
-        IpcServerEx.IpcServers[ipcServer.ServiceName] = ipcServer;
-      }
       Log.Write("ServerConnection::ServerConnection() - Listening on {0} as {1}", ipcServer.ServiceUrl, ipcServer.ServiceName);
     }
 
@@ -135,15 +125,6 @@ namespace IpcElements
       SessionEvent connected = server.Connected;
       if (connected != null) connected(session);
       return MOkReply.Value;
-    }
-
-    public override void Dispose ()
-    {
-      lock (IpcServerEx.IpcServers)
-      {
-        IpcServerEx.IpcServers.Remove(m_IpcServer.ServiceName);
-      }
-      base.Dispose();
     }
   }
 }

@@ -232,7 +232,6 @@ namespace VoiceElements.Client
         private readonly VoiceResource m_VoiceResource;
         private FaxResource m_FaxResource;
         private Call m_Call;
-        private ChannelResource m_RoutedTo;
         private bool m_Disposed;
         internal Call Ringing;
 
@@ -305,16 +304,12 @@ namespace VoiceElements.Client
         {
             Check();
             channelResource.Check();
-            m_RoutedTo = channelResource;
-            channelResource.m_RoutedTo = this;
             Console.WriteLine("[telephony] {0} and {1} joined", m_DeviceName, channelResource.DeviceName);
         }
 
         public void RouteFull(VoiceResource voiceResource)
         {
             Check();
-            if (m_RoutedTo != null && m_RoutedTo.m_RoutedTo == this) m_RoutedTo.m_RoutedTo = null;
-            m_RoutedTo = null;
         }
 
         public FaxResource GetFaxResource()
