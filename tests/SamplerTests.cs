@@ -103,15 +103,21 @@ namespace Tests
         {
             Ui.Run(sampler =>
             {
-                Ui.Lines("ring human 1001#", "1001 human - 2");
+                // 1001 hangs up before its caller; the second caller hangs up before 1002 would.
+                Ui.Lines("ring human 1001#", "1001 human - 2", "ring human 1002# 7", "1002 human - 4");
                 int mark = Ui.Mark();
                 Ui.ShowTab(sampler, 1);
                 Ui.LogIn(sampler);
                 Ui.WaitForLog(mark, "The dial result for 1001 was: HumanDetected");
+                Ui.WaitForLog(mark, "The dial result for 1002 was: HumanDetected");
                 DateTime joined = DateTime.Now;
                 Ui.WaitForLog(mark, "Disconnected Event Received");
                 Assert.True(DateTime.Now - joined > TimeSpan.FromSeconds(1));
-                Assert.Contains("Dialing 1001", Ui.Since(mark));
+                Ui.WaitFor(() => DateTime.Now > joined.AddSeconds(6), 10, "1002's hang-up time");
+                string log = Ui.Since(mark);
+                Assert.Contains("Dialing 1001", log);
+                Assert.Equal(2, log.Split(new[] { "Disconnected Event Received" }, StringSplitOptions.None).Length - 1);
+                Assert.DoesNotContain("The Caller Hungup!", log);
             });
         }
 

@@ -7,6 +7,8 @@
 // it hangs up (none: it stays until the program hangs up). A party numbered "ring" calls in once, a
 // moment after the program subscribes to NewCall. Play takes the length of its WAV file, Record at
 // most RecordSeconds; PlayNumber, PlayTTS and the network's events are written to the console.
+// Once a channel's party has hung up, its operations throw HangupException; routing (switching on the
+// board), Disconnect and Dispose still work, and only a disposed channel refuses them.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -256,9 +258,14 @@ namespace VoiceElements.Client
 
         internal void Check()
         {
-            if (m_Disposed) throw new ElementsException(m_DeviceName + " has been disposed.");
+            CheckDisposed();
             Call call = m_Call;
             if (call != null && call.IsHungUp) throw new HangupException("The far end hung up on " + m_DeviceName + ".");
+        }
+
+        private void CheckDisposed()
+        {
+            if (m_Disposed) throw new ElementsException(m_DeviceName + " has been disposed.");
         }
 
         internal void RaiseDisconnected()
@@ -302,14 +309,14 @@ namespace VoiceElements.Client
 
         public void RouteFull(ChannelResource channelResource)
         {
-            Check();
-            channelResource.Check();
+            CheckDisposed();
+            channelResource.CheckDisposed();
             Console.WriteLine("[telephony] {0} and {1} joined", m_DeviceName, channelResource.DeviceName);
         }
 
         public void RouteFull(VoiceResource voiceResource)
         {
-            Check();
+            CheckDisposed();
         }
 
         public FaxResource GetFaxResource()
