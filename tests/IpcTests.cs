@@ -126,12 +126,13 @@ namespace Tests
             using (Server server = new Server())
             {
                 Connection connection = server.Connect();
+                // The example's server sends from inside its Connected handler.
+                Assert.Equal("client replied: client got: hello client", server.WaitFor("client replied: "));
+                lock (ClientReceived) Assert.Contains("hello client", ClientReceived);
+
                 Assert.Equal("echo: first", Text(connection.Session.SendMessage(Raw("first"))));
                 Assert.Equal("echo: second", Text(connection.Session.SendMessage(Raw("second"))));
                 server.WaitFor("server got: second");
-
-                Assert.Equal("client replied: client got: hello client", server.WaitFor("client replied: "));
-                lock (ClientReceived) Assert.Contains("hello client", ClientReceived);
                 connection.Dispose();
             }
         }

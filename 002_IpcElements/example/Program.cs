@@ -72,17 +72,14 @@ namespace IpcExample
       server.Connected += delegate (Session session)
       {
         Console.WriteLine("session " + session.SessionId + " connected");
-        ThreadPool.QueueUserWorkItem(delegate
+        try
         {
-          try
-          {
-            Console.WriteLine("client replied: " + Text(session.SendMessage(Raw("hello client"))));
-          }
-          catch (Exception e)
-          {
-            Console.WriteLine("sending to the client failed: " + e.Message);
-          }
-        });
+          Console.WriteLine("client replied: " + Text(session.SendMessage(Raw("hello client"))));
+        }
+        catch (Exception e)
+        {
+          Console.WriteLine("sending to the client failed: " + e.Message);
+        }
       };
       server.Disconnected += delegate (Session session)
       {

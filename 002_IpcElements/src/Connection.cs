@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Threading;
 using Belikov.GenuineChannels;
 using Belikov.GenuineChannels.TransportContext;
 using IpcElements.Definitions;
@@ -102,7 +103,7 @@ namespace IpcElements
   public class ServerConnection : Connection
   {
     /// <summary>
-    /// Raised with each new client's Session.
+    /// Raised with each new client's Session, on a thread pool thread.
     /// </summary>
     public event SessionEvent Connected;
 
@@ -123,7 +124,16 @@ namespace IpcElements
 
       ServerConnection server = (ServerConnection)message.Connection;
       SessionEvent connected = server.Connected;
-      if (connected != null) connected(session);
+      // Raised on the thread pool: this receiving thread must return before the handler's own
+      // sends to the client can have their replies handled.
+      if (connected != null)
+      {
+        ThreadPool.QueueUserWorkItem(delegate
+        {
+          try { connected(session); }
+          catch (Exception e) { Log.WriteException(e, "ServerConnection::OnConnectInvoke() - Connected handler"); }
+        });
+      }
       return MOkReply.Value;
     }
   }
