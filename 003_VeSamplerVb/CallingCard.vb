@@ -50,7 +50,7 @@ Public Class CallingCard
 
             m_VoiceResource.Codec = CType(64, Codec)
             Log.Write("Playing 'YouHaveEntered.wav'")
-            m_VoiceResource.ClearDigitBuffer = True
+            m_VoiceResource.ClearDigitBuffer = False
             m_VoiceResource.TerminationDigits = ""
             m_VoiceResource.Play("../../YouHaveEntered.wav")
 

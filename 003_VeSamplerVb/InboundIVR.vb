@@ -38,7 +38,7 @@ Public Class InboundIVR
             Log.Write("Digits Returned: " & m_VoiceResource.DigitBuffer)
 
             Log.Write("Playing 'YouHaveEntered.wav'")
-            m_VoiceResource.ClearDigitBuffer = True
+            m_VoiceResource.ClearDigitBuffer = False
             m_VoiceResource.TerminationDigits = ""
             m_VoiceResource.Play("../../YouHaveEntered.wav")
 

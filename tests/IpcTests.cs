@@ -117,6 +117,13 @@ namespace Tests
                 Assert.NotNull(connection.Session);
                 Assert.StartsWith("session ", server.WaitFor("session "));
                 connection.Dispose();
+
+                // A server's session is kept under its client's guid: once disposed, that guid may connect again.
+                MConnectInvoke connect = new MConnectInvoke();
+                connect.ConnectionGuid = Guid.NewGuid();
+                connect.Connection = connection;
+                new Session(connect).Dispose();
+                new Session(connect).Dispose();
             }
         }
 
@@ -224,6 +231,16 @@ namespace Tests
             Assert.Equal(4, archives.Length);
             Assert.Contains("Recycling Log", File.ReadAllText(archives[0]));
             Assert.True(new FileInfo(file).Length < 10 * 1024 * 1024);
+
+            // A log that can't be moved away when it cycles (here it is gone) is opened again.
+            string lost = Path.Combine(dir, "lost.log");
+            log = new IpcElements.Log(lost);
+            File.Delete(lost);
+            for (int i = 0; i < 22; i++)
+                log.Write(big);
+            log.Write("after the cycle");
+            log.CloseLog();
+            Assert.Contains("after the cycle", File.ReadAllText(lost));
             Directory.Delete(dir, true);
         }
 
@@ -243,8 +260,16 @@ namespace Tests
             Assert.False(are.WaitOne(0));
         }
 
+        [Serializable]
+        class NotAPayload
+        {
+            public static bool Made;
+            [System.Runtime.Serialization.OnDeserialized]
+            void OnMade(System.Runtime.Serialization.StreamingContext context) { Made = true; }
+        }
+
         [Fact]
-        public void ABadMagicNumberAndAnUnregisteredTypeAreRefused()
+        public void ABadMagicNumberAnUnregisteredTypeAndAPayloadOfAnotherTypeAreRefused()
         {
             MemoryStream bad = new MemoryStream();
             new BinaryWriter(bad).Write(12345);
@@ -261,6 +286,16 @@ namespace Tests
             unknown.Position = 0;
             ex = Assert.Throws<ApplicationException>(() => Message.FromBinaryReader(new BinaryReader(unknown), out dispatch, true));
             Assert.Equal("Message Type [S]IpcElements.MNotRegistered is not in the MessageDispatchDictionary.", ex.Message);
+
+            MemoryStream other = new MemoryStream();
+            bw = new BinaryWriter(other);
+            bw.Write(22765);
+            bw.Write("IpcElements.MRaw");
+            bw.Write(Guid.NewGuid().ToByteArray());
+            Message.Serialize(bw, new NotAPayload());
+            other.Position = 0;
+            Assert.Throws<System.Runtime.Serialization.SerializationException>(() => Message.FromBinaryReader(new BinaryReader(other), out dispatch, false));
+            Assert.False(NotAPayload.Made);
         }
     }
 }

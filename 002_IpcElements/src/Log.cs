@@ -130,7 +130,15 @@ namespace IpcElements
         }
         if (!deleteAtEnd)
         {
-          File.Move(m_LogName, moveName);
+          try
+          {
+            File.Move(m_LogName, moveName);
+          }
+          catch
+          {
+            // the log could not be moved (held open elsewhere, say): OpenLog appends to it again,
+            // and a later size check tries once more
+          }
         }
 
         OpenLog();                // Open a new log, as we need to write to one. (also resets file size, and write count)
@@ -394,19 +402,20 @@ namespace IpcElements
             {
               string messageString = "Recycling Log\r\n";
 
-              fileString = DateTime.Now.ToString("yy/MM/dd - HH:mm:ss.fff");
+              string cycleString = DateTime.Now.ToString("yy/MM/dd - HH:mm:ss.fff");
 
-              fileString = fileString + " /" + m_LogName + "/ " + messageString;
+              cycleString = cycleString + " /" + m_LogName + "/ " + messageString;
 
-              m_LogStream.Write(Encoding.ASCII.GetBytes(fileString), 0, fileString.Length);
+              m_LogStream.Write(Encoding.ASCII.GetBytes(cycleString), 0, cycleString.Length);
               CycleLog();
             }
           }
         }
       }
-      if (MessageLogged != null)
+      MessageLogged messageLogged = MessageLogged;
+      if (messageLogged != null)
       {
-        MessageLogged(fileString);             // send log message up to subscribers.
+        messageLogged(fileString);             // send log message up to subscribers.
       }
     }
 
@@ -437,7 +446,7 @@ namespace IpcElements
               continue;     // skip empty strings
             }
 
-            switch (part)
+            switch (part.ToUpperInvariant())
             {
               case "TECH":
                 try

@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 
 
@@ -22,7 +23,8 @@ namespace IpcElements
     { }
 
 
-    private static BinaryFormatter _BinaryFormatter = new BinaryFormatter();
+    // The binder lets the formatter make only the types that messages carry.
+    private static BinaryFormatter _BinaryFormatter = new BinaryFormatter() { Binder = new PayloadBinder() };
     public static BinaryFormatter BinaryFormatter { get { return _BinaryFormatter; } }
 
     public static void Serialize (BinaryWriter bw, object obj)
@@ -127,6 +129,25 @@ namespace IpcElements
       bw.Write(22765);
       bw.Write(ToString());
       bw.Write(ConnectionGuid.ToByteArray());
+    }
+  }
+
+  /// <summary>
+  /// The types a message's payload fields and error replies hold: Version, exceptions and an
+  /// exception's Data dictionary. Any other type in a received payload is refused.
+  /// </summary>
+  internal class PayloadBinder : SerializationBinder
+  {
+    private static Type DataDictionaryType = new Exception().Data.GetType();
+
+    public override Type BindToType (string assemblyName, string typeName)
+    {
+      Type type = Type.GetType(typeName + ", " + assemblyName, false);
+      if (type == typeof(Version) || type == DataDictionaryType || (type != null && typeof(Exception).IsAssignableFrom(type)))
+      {
+        return type;
+      }
+      throw new SerializationException("A message may not carry a " + typeName + ".");
     }
   }
 

@@ -166,7 +166,8 @@ namespace IpcElements
 								HostInformation info = async.Sender as HostInformation;
 								Session session = Session.FindSession(container.Message);
 					
-								session.SendMessage(replyMsg);
+								if (session != null) session.SendMessage(replyMsg);
+								else Session.NullSessionSend(info, container.Message.ConnectionGuid, replyMsg);
 							}
 							else
 							{

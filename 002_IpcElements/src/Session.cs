@@ -213,6 +213,7 @@ namespace IpcElements
 			{
 				if (m_Disposed) return;
 				m_Disposed = true;
+				m_SessionTerminated = true;
 			}
 
 			lock (_Sessions)

@@ -71,7 +71,7 @@ namespace VeSamplerVb
                 // This codec applies only to the read-back. It is restored before Dialing.wav.
                 m_VoiceResource.Codec = (Codec)64;
                 Log.Write("Playing 'YouHaveEntered.wav'");
-                m_VoiceResource.ClearDigitBuffer = true;
+                m_VoiceResource.ClearDigitBuffer = false;
                 m_VoiceResource.TerminationDigits = "";
                 m_VoiceResource.Play("../../YouHaveEntered.wav");
 

@@ -57,7 +57,7 @@ namespace VeSamplerVb
                 Log.Write("Digits Returned: " + m_VoiceResource.DigitBuffer);
 
                 Log.Write("Playing 'YouHaveEntered.wav'");
-                m_VoiceResource.ClearDigitBuffer = true;
+                m_VoiceResource.ClearDigitBuffer = false;
                 m_VoiceResource.TerminationDigits = "";
                 m_VoiceResource.Play("../../YouHaveEntered.wav");
 

@@ -147,6 +147,8 @@ namespace VeSamplerVb
         {
             try
             {
+                Unlock -= new UnlockDelegate(this.OutboundFaxUI_Unlock);
+                Lock -= new LockDelegate(this.OutboundFaxUI_Lock);
                 if (disposing && (this.components != null))
                 {
                     this.components.Dispose();

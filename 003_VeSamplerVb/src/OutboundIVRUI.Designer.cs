@@ -15,6 +15,8 @@ namespace VeSamplerVb
 		{
 			try
 			{
+				Lock -= OutboundIVRUI_Lock;
+				Unlock -= OutboundIVRUI_Unlock;
 				if ((disposing && components != null))
 				{
 					components.Dispose();

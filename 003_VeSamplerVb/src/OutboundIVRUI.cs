@@ -29,6 +29,7 @@ namespace VeSamplerVb
 		/// until it returns to zero.
 		/// </summary>
 		public static int LockCount = 0;
+		private static object LockSync = new object();
 		public static event UnlockDelegate Unlock;
 		
 		public static event LockDelegate Lock;
@@ -39,11 +40,13 @@ namespace VeSamplerVb
 		/// </summary>
 		public static void SignalUnlock(object signalFrom)
 		{
-			System.Threading.Interlocked.Decrement(ref LockCount);
-			// The count is decremented atomically, but this read and the write of ControlLocked
-			// are separate steps, so another thread may change the count in between.
-			if (LockCount == 0)
-				ControlLocked = false;
+			// The count and ControlLocked change together under LockSync, so a lock signalled
+			// meanwhile is never undone.
+			lock (LockSync)
+			{
+				if (System.Threading.Interlocked.Decrement(ref LockCount) == 0)
+					ControlLocked = false;
+			}
             if (!(Unlock == null))
             {
                 // Copying the event to a local first means a handler removed between the check and
@@ -60,8 +63,11 @@ namespace VeSamplerVb
 		/// </summary>
 		public static void SignalLock(object signalFrom)
 		{
-			ControlLocked = true;
-	        System.Threading.Interlocked.Increment(ref LockCount);
+			lock (LockSync)
+			{
+				ControlLocked = true;
+				System.Threading.Interlocked.Increment(ref LockCount);
+			}
 			if (!(Lock == null))
 			{
 				LockDelegate InvokeLockEvent = Lock;
@@ -95,8 +101,7 @@ namespace VeSamplerVb
 				this.txtCode.Text = "Can't locate source file \"OutboundIVR.vb\"";
 			}
 
-			// Handlers are added to static events and never removed here, so each panel ever built
-			// stays subscribed through the events.
+			// Handlers are added to static events; Dispose removes them.
 			Lock += OutboundIVRUI_Lock;
 			Unlock += OutboundIVRUI_Unlock;
 
@@ -243,9 +248,7 @@ namespace VeSamplerVb
 					}
 				}
 
-				// Unlike the first two numbers, this one is not trimmed, so a box holding only
-				// spaces counts as filled and fails the length check.
-				string s3 = this.txtPhone3.Text;
+				string s3 = this.txtPhone3.Text.Trim();
 				if (s3.Length > 0)
 				{
 					if (!s3.StartsWith("1"))
@@ -336,9 +339,7 @@ namespace VeSamplerVb
 
 					thrdCmd = new ThreadStart(script.RunScript);
 					thrd = new Thread(thrdCmd);
-					// This thread has the same name as the second one, so the two cannot be told
-					// apart by name.
-					thrd.Name = "Outbound2";
+					thrd.Name = "Outbound3";
 					SignalLock(this);
 					thrd.Start();
 				}

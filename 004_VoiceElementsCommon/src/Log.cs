@@ -372,10 +372,11 @@ namespace VoiceElements.Common
                   {
                      // We can assume this is a critical error, so lets open a special log file
                      // In this case, we will just tack on an extra .err on the end.
-                     FileStream fs = new FileStream(m_LogName + ".err", FileMode.Append, FileAccess.Write, FileShare.Read, 1);
-                     fs.Write(Encoding.ASCII.GetBytes(str), 0, str.Length);
-                     fs.Flush();
-                     fs.Close();
+                     using (FileStream fs = new FileStream(m_LogName + ".err", FileMode.Append, FileAccess.Write, FileShare.Read, 1))
+                     {
+                        fs.Write(Encoding.ASCII.GetBytes(str), 0, str.Length);
+                        fs.Flush();
+                     }
                   }
                   catch (Exception)
                   {
@@ -394,10 +395,10 @@ namespace VoiceElements.Common
                      {
                         string cyclemsg = "Recycling Log\r\n";
                         string logtimeSection = DateTime.Now.ToString("yy/MM/dd - HH:mm:ss.fff");
-                        str = logtimeSection + " /" + m_LogName + "/ " + cyclemsg;
+                        string cyclestr = logtimeSection + " /" + m_LogName + "/ " + cyclemsg;
                         try
                         {
-                           m_LogStream.Write(Encoding.ASCII.GetBytes(str), 0, str.Length);
+                           m_LogStream.Write(Encoding.ASCII.GetBytes(cyclestr), 0, cyclestr.Length);
 
                            CycleLog();
                         }
@@ -415,8 +416,9 @@ namespace VoiceElements.Common
 
          // Listeners run outside the lock and get the formatted line. When the stream is closed,
          // str is empty.
-         if (MessageLogged != null)
-            MessageLogged(str);
+         MessageLogged messageLogged = MessageLogged;
+         if (messageLogged != null)
+            messageLogged(str);
       }
 
       void ExtractDecoration(string message)

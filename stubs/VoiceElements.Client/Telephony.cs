@@ -5,8 +5,9 @@
 //   <number> <human|machine|busy|noanswer|fax> [keys or -] [seconds]
 // how it answers a Dial, the keys it presses (all typed ahead), and after how many seconds connected
 // it hangs up (none: it stays until the program hangs up). A party numbered "ring" calls in once, a
-// moment after the program subscribes to NewCall. Play takes the length of its WAV file, Record at
-// most RecordSeconds; PlayNumber, PlayTTS and the network's events are written to the console.
+// moment after the program subscribes to NewCall. Play takes the length of its WAV file (and, like
+// GetDigits, first empties DigitBuffer when ClearDigitBuffer is set), Record at most RecordSeconds;
+// PlayNumber, PlayTTS and the network's events are written to the console.
 // Once a channel's party has hung up, its operations throw HangupException; routing (switching on the
 // board), Disconnect and Dispose still work, and only a disposed channel refuses them.
 using System;
@@ -401,11 +402,15 @@ namespace VoiceElements.Client
             return call.HungUp.WaitOne(ms);
         }
 
+        /// <summary>
+        /// ClearDigitBuffer empties DigitBuffer first.
+        /// </summary>
         public void Play(string filename)
         {
             m_Channel.Check();
             if (!File.Exists(filename)) throw new ElementsException("Play failed: file not found: " + filename);
             byte[] data = File.ReadAllBytes(filename);
+            if (ClearDigitBuffer) DigitBuffer = "";
             if (TakeTerminationKey()) return;
             if (Wait(Wav.Seconds(data))) m_Channel.Check();
         }
